@@ -17,6 +17,27 @@ namespace WindowsClient
         {
             MessageBox.Show("alert:test");
         }
+
+        public string Upload(string url, string key, string value)
+        {
+            OpenFileDialog file = new OpenFileDialog();
+            if (file.ShowDialog() != DialogResult.OK)
+            {
+                return "";
+            }
+            VelvenoHttpClass http = new VelvenoHttpClass(url);
+            http.AddParam(key, value);
+            http.AddParam(file);
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(http.GetResponse().GetResponseStream()))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        public string Download(string url, string path)
+        {
+            return new VelvenoHttpClass().HttpDownloadFile(url, path, webKitBrowser);
+        }
     }
     static class Program
     {
