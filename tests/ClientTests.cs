@@ -1,6 +1,6 @@
+using System;
 using System.Configuration;
 using System.Diagnostics;
-using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
