@@ -117,14 +117,13 @@ namespace WindowsClient
             request = WebRequest.Create(url) as HttpWebRequest;
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
 
-            Stream htpstream = response.GetResponseStream();
-            Stream fs = new FileStream(path, FileMode.Create);
+            using Stream htpstream = response.GetResponseStream();
+            using Stream fs = new FileStream(path, FileMode.Create);
             byte[] bArr = new byte[1024];
             int size = htpstream.Read(bArr, 0, bArr.Length);
             float pross = 0;
             long synceddata = 0;
-            // ContentLength is -1 when the server sends no length, which makes the percentage
-            // negative.
+            // ContentLength is -1 when the server sends no length; then no percentage is shown.
             long procData = response.ContentLength;
             while (size > 0)
             {
@@ -136,7 +135,10 @@ namespace WindowsClient
                 size = htpstream.Read(bArr, 0, bArr.Length);
                 // Example: 512000 of 2048000 bytes read gives 25.00%.
                 pross = ((float)synceddata / (float)procData) * 100;
-                browser.StringByEvaluatingJavaScriptFromString("Processing('下载进度：" + pross.ToString("F2") + "%')");
+                if (procData > 0)
+                {
+                    browser.StringByEvaluatingJavaScriptFromString("Processing('下载进度：" + pross.ToString("F2") + "%')");
+                }
                 System.Windows.Forms.Application.DoEvents();
 
             }
