@@ -9,7 +9,7 @@ namespace WindowsClient
 
     public class VelvenoHttpClass
     {
-        public Dictionary<string, string> parmas;
+        public Dictionary<string, string> parameters;
         private HttpWebRequest request;
         private Stream stream;
         private string strBoundary;
@@ -25,7 +25,7 @@ namespace WindowsClient
         public VelvenoHttpClass(string url)
         {
 
-            this.parmas = new Dictionary<string, string>();
+            this.parameters = new Dictionary<string, string>();
 
             //生成分割线  
             strBoundary = "-------------" + DateTime.Now.Ticks.ToString("x");
@@ -61,10 +61,10 @@ namespace WindowsClient
         {
             // A repeated key is silently skipped, so the first value written for it is the one
             // sent.
-            if (!this.parmas.ContainsKey(key))
+            if (!this.parameters.ContainsKey(key))
             {
 
-                parmas.Add(key, value);
+                parameters.Add(key, value);
                 //参数开始分割线  
                 stream.Write(boundarybytes, 0, boundarybytes.Length);
 
@@ -86,7 +86,7 @@ namespace WindowsClient
             // The file part is always named picfile, whatever field the server expects.
             string strFile = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: *.*\r\n\r\n";
 
-            byte[] bufferbase64 = new byte[4096];
+            byte[] buffer = new byte[4096];
             int size = 0;
             //写入图片  
             string fileName = Path.GetFileName(file.FileName);    //请求参数  
@@ -99,9 +99,9 @@ namespace WindowsClient
             using (FileStream fileStream = new FileStream(file.FileName, FileMode.Open, FileAccess.Read))
             {
                 // Copies in 4096-byte chunks so a large file is never held in memory whole.
-                while ((size = fileStream.Read(bufferbase64, 0, bufferbase64.Length)) != 0)
+                while ((size = fileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
-                    stream.Write(bufferbase64, 0, size);
+                    stream.Write(buffer, 0, size);
                 }
 
             }
@@ -117,14 +117,14 @@ namespace WindowsClient
             request = WebRequest.Create(url) as HttpWebRequest;
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
 
-            using Stream htpstream = response.GetResponseStream();
+            using Stream httpStream = response.GetResponseStream();
             using Stream fs = new FileStream(path, FileMode.Create);
             byte[] bArr = new byte[1024];
-            int size = htpstream.Read(bArr, 0, bArr.Length);
-            float pross = 0;
+            int size = httpStream.Read(bArr, 0, bArr.Length);
+            float progress = 0;
             long synceddata = 0;
             // ContentLength is -1 when the server sends no length; then no percentage is shown.
-            long procData = response.ContentLength;
+            long contentLength = response.ContentLength;
             while (size > 0)
             {
                 synceddata = size + synceddata;
@@ -132,18 +132,18 @@ namespace WindowsClient
                 // thread.
                 System.Windows.Forms.Application.DoEvents();
                 fs.Write(bArr, 0, size);
-                size = htpstream.Read(bArr, 0, bArr.Length);
+                size = httpStream.Read(bArr, 0, bArr.Length);
                 // Example: 512000 of 2048000 bytes read gives 25.00%.
-                pross = ((float)synceddata / (float)procData) * 100;
-                if (procData > 0)
+                progress = ((float)synceddata / (float)contentLength) * 100;
+                if (contentLength > 0)
                 {
-                    browser.StringByEvaluatingJavaScriptFromString("Processing('下载进度：" + pross.ToString("F2") + "%')");
+                    browser.StringByEvaluatingJavaScriptFromString("Processing('下载进度：" + progress.ToString("F2") + "%')");
                 }
                 System.Windows.Forms.Application.DoEvents();
 
             }
             fs.Close();
-            htpstream.Close();
+            httpStream.Close();
             return (path);
         }
         #endregion
