@@ -134,7 +134,7 @@ namespace WindowsClient
                 fs.Write(bArr, 0, size);
                 size = httpStream.Read(bArr, 0, bArr.Length);
                 // Example: 512000 of 2048000 bytes read gives 25.00%.
-                progress = ((float)synceddata / (float)contentLength) * 100;
+                progress = ((float)synceddata / contentLength) * 100;
                 if (contentLength > 0)
                 {
                     browser.StringByEvaluatingJavaScriptFromString("Processing('下载进度：" + progress.ToString("F2") + "%')");
